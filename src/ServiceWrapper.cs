@@ -1,0 +1,29 @@
+using System;
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Crea el canal WCF hacia un servicio de Kactus.
+    /// </summary>
+    /// <typeparam name="T">Contrato del servicio.</typeparam>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// Canal abierto hacia el servicio.
+        /// </summary>
+        public T Channel { get; private set; }
+
+        /// <summary>
+        /// Crea el canal net.tcp hacia el servicio con los valores de conexión indicados.
+        /// </summary>
+        /// <param name="valueA">Servidor, como host o host:puerto.</param>
+        /// <param name="valueB">Nombre del servicio.</param>
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> oFactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(String.Format("net.tcp://{0}/{1}", valueA, valueB)));
+
+            Channel = oFactory.CreateChannel();
+        }
+    }
+}
