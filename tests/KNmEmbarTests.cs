@@ -62,7 +62,7 @@ namespace KNmEmbarBD.Tests
         {
             KNmEmbar oEmbar = Conectar();
             int ErrorCount, RecsOut;
-            object OwnerData = null, Params = DBNull.Value;
+            object OwnerData = null, Params = new object[] { "" };
 
             Assert.Equal(DBNull.Value, oEmbar.AS_ApplyUpdates("Nomina", "A1\nA2\nB1", -1, out ErrorCount, ref OwnerData));
             Assert.Equal(0, ErrorCount);
