@@ -97,19 +97,11 @@ namespace KNmEmbarBD
 
                 return Repuesta;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
 
-
-                Repuesta = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (Repuesta == null)
-                {
-                    Repuesta = DBNull.Value;
-                }
-
-                return Repuesta;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -706,13 +698,11 @@ namespace KNmEmbarBD
                 return pStRetorno;
 
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                pDataINAux = (Object[])pDataIN;
-                pStRetorno = com.EjecutarSQL(pDataINAux, out pDataOUTAux, out pStError);
-                pDataOUT = pDataOUTAux;
-                return pStRetorno;
+
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -15,13 +15,13 @@ namespace KactusDiscovery
         public T Channel { get; private set; }
 
         /// <summary>
-        /// Crea el canal net.tcp hacia el servicio con los valores de conexión indicados.
+        /// Crea el canal net.tcp, con seguridad de transporte, hacia el servicio con los valores de conexión indicados.
         /// </summary>
         /// <param name="valueA">Servidor, como host o host:puerto.</param>
         /// <param name="valueB">Nombre del servicio.</param>
         public ServiceWrapper(string valueA, string valueB)
         {
-            ChannelFactory<T> oFactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(String.Format("net.tcp://{0}/{1}", valueA, valueB)));
+            ChannelFactory<T> oFactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(String.Format("net.tcp://{0}/{1}", valueA, valueB)));
 
             Channel = oFactory.CreateChannel();
         }

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KNmEmbarBD;
 using Xunit;
 
@@ -140,6 +141,50 @@ namespace KNmEmbarBD.Tests
             g_Host = EmbarServer.Program.Open(g_Puerto);
 
             Assert.Equal("R1", oEmbar.AS_GetRecords("Caido", -1, out RecsOut, 0, "", ref Params, ref OwnerData));
+        }
+
+        [Fact]
+        public void NoRepiteLaActualizacionVencida()
+        {
+            TcpListener oRelevo = new TcpListener(IPAddress.Loopback, 0);
+            oRelevo.Start();
+            int Relevo = ((IPEndPoint)oRelevo.LocalEndpoint).Port;
+            g_Host.Abort();
+            g_Host = new ServiceHost(typeof(EmbarServer.EmbarService));
+            g_Host.AddServiceEndpoint(typeof(ServiceReference.IEmbarWcfContract), new NetTcpBinding(SecurityMode.Transport),
+                new Uri("net.tcp://localhost:" + Relevo + "/KNmEmbar"), new Uri("net.tcp://localhost:" + g_Puerto + "/KNmEmbar"));
+            g_Host.Open();
+            // El relevo retiene la respuesta del primer AS_ApplyUpdates: el servidor ya lo aplicó y el cliente vence.
+            bool Retenida = false;
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    TcpClient oCliente = oRelevo.AcceptTcpClient(), oServidor = new TcpClient("localhost", g_Puerto);
+                    bool Retener = false;
+                    new Thread(() => Copiar(oCliente.GetStream(), oServidor.GetStream(), d => { if (!Retenida && d.Contains("AS_ApplyUpdates")) Retenida = Retener = true; return true; })) { IsBackground = true }.Start();
+                    new Thread(() => Copiar(oServidor.GetStream(), oCliente.GetStream(), d => !Retener)) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
+
+            KNmEmbar oEmbar = new KNmEmbar();
+            oEmbar.Set_Appserver("localhost:" + Relevo, "KNmEmbar");
+            object DataOut, OwnerData = null, Params = DBNull.Value;
+            string TxtError;
+            int ErrorCount, RecsOut;
+            oEmbar.ProgramLogin(new object[] { "usuario" }, out DataOut, out TxtError);
+
+            Assert.Throws<COMException>(() => oEmbar.AS_ApplyUpdates("Vencida", "V1", -1, out ErrorCount, ref OwnerData));
+            Assert.Equal("V1", oEmbar.AS_GetRecords("Vencida", -1, out RecsOut, 0, "", ref Params, ref OwnerData));
+        }
+
+        private static void Copiar(Stream pDe, Stream pA, Func<string, bool> pPasa)
+        {
+            byte[] Buffer = new byte[65536];
+            int Leidos;
+            while ((Leidos = pDe.Read(Buffer, 0, Buffer.Length)) > 0)
+                if (pPasa(System.Text.Encoding.UTF8.GetString(Buffer, 0, Leidos)))
+                    pA.Write(Buffer, 0, Leidos);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace EmbarServer
         public static ServiceHost Open(int port)
         {
             ServiceHost oHost = new ServiceHost(typeof(EmbarService));
-            oHost.AddServiceEndpoint(typeof(IEmbarWcfContract), new NetTcpBinding(SecurityMode.None), String.Format("net.tcp://localhost:{0}/KNmEmbar", port));
+            oHost.AddServiceEndpoint(typeof(IEmbarWcfContract), new NetTcpBinding(SecurityMode.Transport), String.Format("net.tcp://localhost:{0}/KNmEmbar", port));
             oHost.Open();
             return oHost;
         }
