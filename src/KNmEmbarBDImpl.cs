@@ -39,12 +39,12 @@ namespace KNmEmbarBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Servicio;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Servicio);
             int num;
             num = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (num == 1)
@@ -648,15 +648,15 @@ namespace KNmEmbarBD
         /// <summary>
         /// Crea el canal hacia el servicio con los valores de conexión indicados.
         /// </summary>
-        /// <param name="valueA">Primer valor de conexión.</param>
-        /// <param name="valueB">Segundo valor de conexión.</param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="pStServidor">Servidor, como host o host:puerto.</param>
+        /// <param name="pStServicio">Nombre del servicio.</param>
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_Servidor = pStServidor;
+            g_Servicio = pStServicio;
 
             ServiceWrapper<ServiceReference.IEmbarWcfContract> oServiceWrapper;
-            oServiceWrapper = new ServiceWrapper<ServiceReference.IEmbarWcfContract>(valueA, valueB);
+            oServiceWrapper = new ServiceWrapper<ServiceReference.IEmbarWcfContract>(pStServidor, pStServicio);
 
             com = oServiceWrapper.Channel;
         }

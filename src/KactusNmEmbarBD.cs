@@ -13,7 +13,7 @@ namespace KNmEmbarBD
     public interface IKNmEmbar
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

@@ -17,11 +17,11 @@ namespace KactusDiscovery
         /// <summary>
         /// Crea el canal net.tcp, con seguridad de transporte, hacia el servicio con los valores de conexión indicados.
         /// </summary>
-        /// <param name="valueA">Servidor, como host o host:puerto.</param>
-        /// <param name="valueB">Nombre del servicio.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStServidor">Servidor, como host o host:puerto.</param>
+        /// <param name="pStServicio">Nombre del servicio.</param>
+        public ServiceWrapper(string pStServidor, string pStServicio)
         {
-            ChannelFactory<T> oFactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(String.Format("net.tcp://{0}/{1}", valueA, valueB)));
+            ChannelFactory<T> oFactory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(String.Format("net.tcp://{0}/{1}", pStServidor, pStServicio)));
 
             Channel = oFactory.CreateChannel();
         }
