@@ -45,9 +45,7 @@ namespace KNmEmbarBD
         private void InicializaServer()
         {
             Set_Appserver(g_Servidor, g_Servicio);
-            int num;
-            num = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (num == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -585,9 +583,7 @@ namespace KNmEmbarBD
             {
                 object[] DataIn = (Object[])pDataIN;
 
-                int Retorno = com.GenerarRMT(DataIn);
-
-                return Retorno;
+                return com.GenerarRMT(DataIn);
             }
             catch (FaultException ex)
             {
@@ -655,10 +651,7 @@ namespace KNmEmbarBD
             g_Servidor = pStServidor;
             g_Servicio = pStServicio;
 
-            ServiceWrapper<ServiceReference.IEmbarWcfContract> oServiceWrapper;
-            oServiceWrapper = new ServiceWrapper<ServiceReference.IEmbarWcfContract>(pStServidor, pStServicio);
-
-            com = oServiceWrapper.Channel;
+            com = new ServiceWrapper<ServiceReference.IEmbarWcfContract>(pStServidor, pStServicio).Channel;
         }
 
         /// <summary>
