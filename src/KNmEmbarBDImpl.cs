@@ -665,16 +665,16 @@ namespace KNmEmbarBD
         {
             Object[] pDataINAux;
             Object[] pDataOUTAux;
-            int pStRetorno;
+            int Retorno;
 
 
             try
             {
 
                 pDataINAux = (Object[])pDataIN;
-                pStRetorno = com.EjecutarSQL(pDataINAux, out pDataOUTAux, out pStError);
+                Retorno = com.EjecutarSQL(pDataINAux, out pDataOUTAux, out pStError);
                 pDataOUT = pDataOUTAux;
-                return pStRetorno;
+                return Retorno;
             }
             catch (FaultException ex)
             {
@@ -686,9 +686,9 @@ namespace KNmEmbarBD
             {
                 InicializaServer();
                 pDataINAux = (Object[])pDataIN;
-                pStRetorno = com.EjecutarSQL(pDataINAux, out pDataOUTAux, out pStError);
+                Retorno = com.EjecutarSQL(pDataINAux, out pDataOUTAux, out pStError);
                 pDataOUT = pDataOUTAux;
-                return pStRetorno;
+                return Retorno;
 
             }
             catch (TimeoutException ex)
